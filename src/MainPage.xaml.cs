@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Views;
 using Foundation;
 using VideoJoiner.Classes;
 using VideoJoiner.Views;

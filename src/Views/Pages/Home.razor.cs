@@ -14,7 +14,7 @@ namespace VideoJoiner.Views.Pages;
 /// Razor template.
 /// </summary>
 [Route("/")]
-public class Home:ComponentBase
+public class Home:ComponentBase, IDisposable
 {
     private bool _isShowLoading = false;
     private bool _isShowExitAppModel=false;
