@@ -67,6 +67,7 @@ internal class HostWebViewManager : WebViewManager
     private readonly Uri _baseUri;
     private WebSocket _socket;
     private Process _browser;
+    private DirectoryInfo _profile;
 
     public HostWebViewManager(IServiceProvider services, IFileProvider fileProvider, string hostPage, Action windowClosed)
         : this(services, fileProvider, hostPage, windowClosed, FreeAddress())
@@ -171,8 +172,9 @@ internal class HostWebViewManager : WebViewManager
     {
         // Chromium's own log is read and dropped.
         var info = new ProcessStartInfo("chromium") { RedirectStandardError = true };
+        _profile = Directory.CreateTempSubdirectory("videojoiner-chromium");
         foreach (var argument in new[] { "--no-sandbox", "--no-first-run", "--disable-background-networking", "--disable-component-update", "--disable-sync",
-            "--user-data-dir=" + Directory.CreateTempSubdirectory("videojoiner-chromium").FullName, "--app=" + absoluteUri })
+            "--user-data-dir=" + _profile.FullName, "--app=" + absoluteUri })
         {
             info.ArgumentList.Add(argument);
         }
@@ -189,5 +191,7 @@ internal class HostWebViewManager : WebViewManager
         {
             _browser.Kill(true);
         }
+        _browser?.WaitForExit();
+        _profile?.Delete(true);
     }
 }

@@ -106,7 +106,12 @@ public static class Utility
             arguments.AddRange(new[] { "-i", clips[i].VideoPath });
             filter.Append($"[{i}:v:0]scale={width}:{height}:force_original_aspect_ratio=decrease,pad={width}:{height}:(ow-iw)/2:(oh-ih)/2,setsar=1,fps={frameRate}[v{i}];");
 
-            var (_, report) = RunFfmpeg(null, "-hide_banner", "-i", clips[i].VideoPath);
+            var (probeExit, report) = RunFfmpeg(null, "-hide_banner", "-i", clips[i].VideoPath);
+            // ffmpeg -i with no output file ends with 1; anything else means it was killed (a cancel).
+            if (probeExit != 1)
+            {
+                return (false, $"ffmpeg stopped with exit code {probeExit}.");
+            }
             var audio = $"{i}:a:0";
             if (!Regex.IsMatch(report, @"Stream #.*: Audio: "))
             {
