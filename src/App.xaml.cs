@@ -157,9 +157,18 @@ namespace VideoJoiner
 
             if (_mainPage.Window != null)
             {
-                // After this, closing the window no longer triggers cleanup unless OnStart
-                // subscribes again.
+                // OnResume subscribes again, so closing the window after a resume still cleans up.
                 _mainPage.Window.Destroying -= OnWindowDestroying; // Unsubscribe when the app sleeps
+            }
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+
+            if (_mainPage.Window != null)
+            {
+                _mainPage.Window.Destroying += OnWindowDestroying; // Subscribe again when the app resumes
             }
         }
 
