@@ -90,12 +90,15 @@ namespace VideoJoiner
                     }
                 }
 
-                // The copied file is not executable until marked so; chmod is started but not
-                // awaited, so the returned path can be used before the mode change has finished.
+                // The copied file is not executable until marked so; chmod is awaited, so the
+                // returned path is executable.
                 var chmodInfo = new ProcessStartInfo("chmod");
                 chmodInfo.ArgumentList.Add("+x");
                 chmodInfo.ArgumentList.Add(destinationPath);
-                Process.Start(chmodInfo);
+                using (Process chmod = Process.Start(chmodInfo))
+                {
+                    await chmod.WaitForExitAsync();
+                }
             }
 
             return destinationPath; // Return the full path of the copied FFmpeg binary
