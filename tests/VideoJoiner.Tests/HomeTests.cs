@@ -1,5 +1,6 @@
 extern alias app;
 
+using System.Reflection;
 using Bunit;
 using CommunityToolkit.Maui.Storage;
 using Microsoft.Extensions.DependencyInjection;
@@ -104,6 +105,10 @@ public class HomeTests : BunitContext
         Assert.Equal((320, 240), (joined.Width, joined.Height));
         Assert.InRange(joined.Duration.TotalSeconds, 2.9, 3.2);
         Assert.Equal(100, Utility._currentVideoStreamingPercentage);
+
+        // A page that is gone leaves no progress handler on Utility's static event.
+        await DisposeComponentsAsync();
+        Assert.Null(typeof(Utility).GetField(nameof(Utility.OnConcatProgressChange), BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
     }
 
     [Fact]
