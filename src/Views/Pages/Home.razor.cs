@@ -17,14 +17,14 @@ namespace VideoJoiner.Views.Pages;
 public class Home:ComponentBase, IDisposable
 {
     private bool _isShowLoading = false;
-    private bool _isShowExitAppModel=false;
+    private bool _isShowExitAppModal=false;
 
-    private bool _isShowConcatenationProcessModel=false;
-    private bool _isShowConcatenationSuccessModel=false;
-    private bool _isShowConcatenationErrorModel = false;
-    private bool _isShowAskConcatenationExitModel = false;
+    private bool _isShowConcatenationProcessModal=false;
+    private bool _isShowConcatenationSuccessModal=false;
+    private bool _isShowConcatenationErrorModal = false;
+    private bool _isShowAskConcatenationExitModal = false;
 
-    private bool _showErrorModel = false;
+    private bool _showErrorModal = false;
     /// <summary>
     /// This default text is shown until an exception message overwrites it. It is not reset when
     /// the modal closes, so the last message persists.
@@ -156,7 +156,7 @@ public class Home:ComponentBase, IDisposable
         {
             // Any failure while picking, probing, creating the thumbnail or converting ends here.
             // The clip is not added, and the general error modal shows the exception text.
-            _showErrorModel = true;
+            _showErrorModal = true;
             _errorMessage = ex.Message;
         }
         finally
@@ -266,7 +266,7 @@ public class Home:ComponentBase, IDisposable
         {
             try
             {
-                _isShowAskConcatenationExitModel = false;
+                _isShowAskConcatenationExitModal = false;
                 Utility._ffmpegProcess.Kill();
                 Console.WriteLine("FFmpeg process was cancelled.");
             }
@@ -279,31 +279,31 @@ public class Home:ComponentBase, IDisposable
 
     private void OpenConcatProcessModal()
     {
-        _isShowConcatenationProcessModel = true;
+        _isShowConcatenationProcessModal = true;
     }
 
     private void CloseConcatProcessModal()
     {
-        _isShowConcatenationProcessModel = false;
+        _isShowConcatenationProcessModal = false;
     }
 
     private void OpenConcatSuccessModal()
     {
-        _isShowConcatenationSuccessModel = true;
+        _isShowConcatenationSuccessModal = true;
     }
 
     private void CloseConcatSuccessModal()
     {
-        _isShowConcatenationSuccessModel = false;
+        _isShowConcatenationSuccessModal = false;
     }
 
     private void OpenConcatErrorModal()
     {
-        _isShowConcatenationErrorModel = true;
+        _isShowConcatenationErrorModal = true;
     }
     private void CloseConcatErrorModal()
     {
-        _isShowConcatenationErrorModel = false;
+        _isShowConcatenationErrorModal = false;
     }
     /// <summary>
     /// The handler is async void because it is attached to an event. The event can be raised from
@@ -485,7 +485,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(61, "class", "d-flex justify-content-between");
         builder.OpenElement(62, "button");
         builder.AddAttribute(63, "class", "btn btn-cust btn-lg");
-        builder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowExitAppModel = true; }));
+        builder.AddAttribute(64, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowExitAppModal = true; }));
         builder.AddMarkupContent(65, "<img src=\"assets/images/exit.png\" width=\"28\" class=\"me-1\" alt=\"image\"> Exit");
         builder.CloseElement();
         builder.AddMarkupContent(66, "\r\n                ");
@@ -505,11 +505,11 @@ public class Home:ComponentBase, IDisposable
         builder.OpenElement(73, "div");
         // Visibility depends only on adding "show d-block". The data-bs-dismiss attributes in this
         // markup do not change the C# flags; only the onclick handlers do.
-        builder.AddAttribute(74, "class", "modal fade " + (_isShowConcatenationProcessModel ? "show d-block" : ""));
+        builder.AddAttribute(74, "class", "modal fade " + (_isShowConcatenationProcessModal ? "show d-block" : ""));
         builder.AddAttribute(75, "tabindex", "-1");
         builder.AddAttribute(76, "role", "dialog");
         builder.AddAttribute(77, "aria-labelledby", "exampleModal-2Label");
-        builder.AddAttribute(78, "aria-hidden", !_isShowConcatenationProcessModel);
+        builder.AddAttribute(78, "aria-hidden", !_isShowConcatenationProcessModal);
         builder.OpenElement(79, "div");
         builder.AddAttribute(80, "class", "modal-dialog modal-dialog-centered modal-lg");
         builder.OpenElement(81, "div");
@@ -545,7 +545,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(104, "data-bs-dismiss", "modal");
         // This only opens the confirmation. The progress modal stays open until the concatenation
         // ends.
-        builder.AddAttribute(105, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowAskConcatenationExitModel = true; }));
+        builder.AddAttribute(105, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowAskConcatenationExitModal = true; }));
         builder.AddMarkupContent(106, "<img src=\"assets/images/exit.png\" width=\"28\" class=\"me-1\" alt=\"image\">Exit");
         builder.CloseElement(); // button
         builder.CloseElement(); // modal-footer
@@ -556,10 +556,10 @@ public class Home:ComponentBase, IDisposable
 
         // Concatenation success modal
         builder.OpenElement(108, "div");
-        builder.AddAttribute(109, "class", "modal fade " + (_isShowConcatenationSuccessModel ? "show d-block" : ""));
+        builder.AddAttribute(109, "class", "modal fade " + (_isShowConcatenationSuccessModal ? "show d-block" : ""));
         builder.AddAttribute(110, "tabindex", "-1");
         builder.AddAttribute(111, "aria-labelledby", "exampleModal-3Label");
-        builder.AddAttribute(112, "aria-hidden", !_isShowConcatenationSuccessModel);
+        builder.AddAttribute(112, "aria-hidden", !_isShowConcatenationSuccessModal);
         builder.OpenElement(113, "div");
         builder.AddAttribute(114, "class", "modal-dialog  modal-dialog-centered");
         builder.OpenElement(115, "div");
@@ -595,10 +595,10 @@ public class Home:ComponentBase, IDisposable
 
         // Concatenation error modal
         builder.OpenElement(138, "div");
-        builder.AddAttribute(139, "class", "modal fade " + (_isShowConcatenationErrorModel ? "show d-block" : ""));
+        builder.AddAttribute(139, "class", "modal fade " + (_isShowConcatenationErrorModal ? "show d-block" : ""));
         builder.AddAttribute(140, "tabindex", "-1");
         builder.AddAttribute(141, "aria-labelledby", "errorModalLabel");
-        builder.AddAttribute(142, "aria-hidden", !_isShowConcatenationErrorModel);
+        builder.AddAttribute(142, "aria-hidden", !_isShowConcatenationErrorModal);
         builder.OpenElement(143, "div");
         builder.AddAttribute(144, "class", "modal-dialog modal-dialog-centered modal-lg");
         builder.OpenElement(145, "div");
@@ -645,10 +645,10 @@ public class Home:ComponentBase, IDisposable
 
         // Confirm cancelling concatenation modal
         builder.OpenElement(175, "div");
-        builder.AddAttribute(176, "class", "modal fade " + (_isShowAskConcatenationExitModel ? "show d-block" : ""));
+        builder.AddAttribute(176, "class", "modal fade " + (_isShowAskConcatenationExitModal ? "show d-block" : ""));
         builder.AddAttribute(177, "tabindex", "-1");
         builder.AddAttribute(178, "aria-labelledby", "exampleModal-3Label");
-        builder.AddAttribute(179, "aria-hidden", !_isShowAskConcatenationExitModel);
+        builder.AddAttribute(179, "aria-hidden", !_isShowAskConcatenationExitModal);
         builder.OpenElement(180, "div");
         builder.AddAttribute(181, "class", "modal-dialog modal-dialog-centered");
         builder.OpenElement(182, "div");
@@ -661,7 +661,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(189, "class", "btn btn-transparent");
         builder.AddAttribute(190, "data-bs-dismiss", "modal");
         builder.AddAttribute(191, "aria-label", "Close");
-        builder.AddAttribute(192, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowAskConcatenationExitModel = false; }));
+        builder.AddAttribute(192, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowAskConcatenationExitModal = false; }));
         builder.AddMarkupContent(193, "<img src=\"assets/images/close.png\" width=\"15\" alt=\"image\">");
         builder.CloseElement();
         builder.CloseElement(); // modal-header
@@ -673,7 +673,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(199, "type", "button");
         builder.AddAttribute(200, "class", "btn btn-cust btn-set-width");
         builder.AddAttribute(201, "data-bs-dismiss", "modal");
-        builder.AddAttribute(202, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowAskConcatenationExitModel = false; }));
+        builder.AddAttribute(202, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowAskConcatenationExitModal = false; }));
         builder.AddContent(203, "No");
         builder.CloseElement();
         builder.AddMarkupContent(204, "\r\n                ");
@@ -696,10 +696,10 @@ public class Home:ComponentBase, IDisposable
         builder.OpenElement(212, "div");
         // This modal is shared by all AddVideo failures and shows _errorMessage as it was last
         // set.
-        builder.AddAttribute(213, "class", "modal fade " + (_showErrorModel ? "show d-block" : ""));
+        builder.AddAttribute(213, "class", "modal fade " + (_showErrorModal ? "show d-block" : ""));
         builder.AddAttribute(214, "tabindex", "-1");
         builder.AddAttribute(215, "aria-labelledby", "exampleModal-3Label");
-        builder.AddAttribute(216, "aria-hidden", !_showErrorModel);
+        builder.AddAttribute(216, "aria-hidden", !_showErrorModal);
         builder.OpenElement(217, "div");
         builder.AddAttribute(218, "class", "modal-dialog modal-dialog-centered");
         builder.OpenElement(219, "div");
@@ -712,7 +712,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(226, "class", "btn btn-transparent");
         builder.AddAttribute(227, "data-bs-dismiss", "modal");
         builder.AddAttribute(228, "aria-label", "Close");
-        builder.AddAttribute(229, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _showErrorModel = false; }));
+        builder.AddAttribute(229, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _showErrorModal = false; }));
         builder.AddMarkupContent(230, "<img src=\"assets/images/close.png\" width=\"15\" alt=\"image\">");
         builder.CloseElement();
         builder.CloseElement(); // modal-header
@@ -733,7 +733,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(242, "type", "button");
         builder.AddAttribute(243, "class", "btn btn-cust btn-set-width");
         builder.AddAttribute(244, "data-bs-dismiss", "modal");
-        builder.AddAttribute(245, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _showErrorModel = false; }));
+        builder.AddAttribute(245, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _showErrorModal = false; }));
         builder.AddContent(246, "Okay");
         builder.CloseElement(); // button
         builder.CloseElement(); // modal-footer
@@ -744,10 +744,10 @@ public class Home:ComponentBase, IDisposable
 
         // Confirm exit application modal
         builder.OpenElement(248, "div");
-        builder.AddAttribute(249, "class", "modal fade " + (_isShowExitAppModel ? "show d-block" : ""));
+        builder.AddAttribute(249, "class", "modal fade " + (_isShowExitAppModal ? "show d-block" : ""));
         builder.AddAttribute(250, "tabindex", "-1");
         builder.AddAttribute(251, "aria-labelledby", "exampleModal-3Label");
-        builder.AddAttribute(252, "aria-hidden", !_isShowExitAppModel);
+        builder.AddAttribute(252, "aria-hidden", !_isShowExitAppModal);
         builder.OpenElement(253, "div");
         builder.AddAttribute(254, "class", "modal-dialog modal-dialog-centered");
         builder.OpenElement(255, "div");
@@ -760,7 +760,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(262, "class", "btn btn-transparent");
         builder.AddAttribute(263, "data-bs-dismiss", "modal");
         builder.AddAttribute(264, "aria-label", "Close");
-        builder.AddAttribute(265, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowExitAppModel = false; }));
+        builder.AddAttribute(265, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowExitAppModal = false; }));
         builder.AddMarkupContent(266, "<img src=\"assets/images/close.png\" width=\"15\" alt=\"image\">");
         builder.CloseElement();
         builder.CloseElement(); // modal-header
@@ -772,7 +772,7 @@ public class Home:ComponentBase, IDisposable
         builder.AddAttribute(272, "type", "button");
         builder.AddAttribute(273, "class", "btn btn-cust btn-set-width");
         builder.AddAttribute(274, "data-bs-dismiss", "modal");
-        builder.AddAttribute(275, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowExitAppModel = false; }));
+        builder.AddAttribute(275, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => { _isShowExitAppModal = false; }));
         builder.AddContent(276, "No");
         builder.CloseElement();
         builder.AddMarkupContent(277, "\r\n                ");
