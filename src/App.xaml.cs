@@ -120,23 +120,23 @@ namespace VideoJoiner
         {
 
             // Cleanup
-            string dirPath = Path.Combine(
+            string thumbnailsPath = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                     Globals.COMPANY_NAME,
                     Globals.APP_NAME_WITH_VERSION,
                     "Thumbnails"
                     );
 
-            DeleteAllFilesInFolder(dirPath);
+            DeleteAllFilesInFolder(thumbnailsPath);
 
-            string dirPath2 = Path.Combine(
+            string convertedVideosPath = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
                     Globals.COMPANY_NAME,
                     Globals.APP_NAME_WITH_VERSION,
                     "ConvertedVideos"
                     );
 
-            DeleteAllFilesInFolder(dirPath2);
+            DeleteAllFilesInFolder(convertedVideosPath);
 
 
             // Only the current conversion is stopped; its process may already have exited between
