@@ -281,9 +281,7 @@ namespace VideoJoiner
             var window = (Window)sender;
             // Values are truncated to int and joined with ", ", the same format that ResizeWindows
             // splits on commas and trims.
-            string windowSize = $"{(int)window.X}, {(int)window.Y}, {(int)window.Width}, {(int)window.Height}";
-
-            Globals.FormState = windowSize;
+            Globals.FormState = $"{(int)window.X}, {(int)window.Y}, {(int)window.Width}, {(int)window.Height}";
         }
 
     }

@@ -43,9 +43,7 @@ internal class Globals
 
         // Built from APP_NAME_WITH_VERSION, which currently equals APP_NAME, so ffmpeg sits under
         // the same folder as the license file.
-        string ffmpegPath = Path.Combine(appDataPath, Globals.COMPANY_NAME, Globals.APP_NAME_WITH_VERSION, Globals.ASSETS, Globals.FFMPEGEXE);
-
-        return ffmpegPath;
+        return Path.Combine(appDataPath, Globals.COMPANY_NAME, Globals.APP_NAME_WITH_VERSION, Globals.ASSETS, Globals.FFMPEGEXE);
     }
     public static string LoadingMessage = "Processing..";
 }
