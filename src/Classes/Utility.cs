@@ -82,7 +82,7 @@ public static class Utility
     //  frame rate; a clip with no sound gets silence, so that the sound
     //  stays in step with the pictures.
     //---------------------------------------------------------------------
-    public static (bool isSuccess, string errorMessage) ConcatenateAndReencodeVideosAsync(string outputPath)
+    public static (bool isSuccess, string errorMessage) ConcatenateAndReencodeVideos(string outputPath)
     {
         var clips = Videos.ToList();
         if (clips.Count == 0)

@@ -33,10 +33,10 @@ public class UtilityTests
     public void JoinFailsWithNoClipsAndWithFfmpegsErrorForAMissingClip()
     {
         var output = Path.Combine(TestMedia.Folder, "failed.mp4");
-        Assert.False(Utility.ConcatenateAndReencodeVideosAsync(output).isSuccess);
+        Assert.False(Utility.ConcatenateAndReencodeVideos(output).isSuccess);
 
         Utility.Videos.Add(new Video { Title = "missing.mp4", VideoPath = _missing, Width = 320, Height = 240, Duration = TimeSpan.FromSeconds(1) });
-        var (isSuccess, errorMessage) = Utility.ConcatenateAndReencodeVideosAsync(output);
+        var (isSuccess, errorMessage) = Utility.ConcatenateAndReencodeVideos(output);
 
         Assert.False(isSuccess);
         Assert.Contains("No such file or directory", errorMessage);

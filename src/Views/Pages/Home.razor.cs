@@ -216,7 +216,7 @@ public class Home:ComponentBase, IDisposable
                     (bool isSuccess, string errorMessage) concatResponse = (false, "An unknown error occurred.");
                     try
                     {
-                        concatResponse = Utility.ConcatenateAndReencodeVideosAsync(pickedFile.FilePath);
+                        concatResponse = Utility.ConcatenateAndReencodeVideos(pickedFile.FilePath);
                     }
                     catch (Exception ex)
                     {
